@@ -1,6 +1,5 @@
 using com.beltelor.LORVARELLib.Functional;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace com.beltelor.LORVARELLib {
   class MathUtils {

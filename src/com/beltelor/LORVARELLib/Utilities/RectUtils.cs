@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace com.beltelor.LORVARELLib.Utilities {
   public static class RectUtils {

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.beltelor.LORVARELLib.Functional;
+
+namespace com.beltelor.LORVARELLib.Extensions {
+  public static class CollectionExts {
+    public static Option<V> get<K, V>(this IDictionary<K, V> dict, K key) {
+      V value;
+      return dict.TryGetValue(key, out value) ? F.some(value) : F.none<V>();
+    }
+
+    public static Option<A> find<A>(this IEnumerable<A> enumerable, Fn<A, bool> predicate) {
+      foreach (var a in enumerable) if (predicate(a)) return F.some(a);
+      return F.none<A>();
+    }
+
+    public static void each<A>(this IEnumerable<A> enumerable, Act<A> f) {
+      foreach (var a in enumerable) f(a);
+    }
+
+    public static string asString<A>(this IEnumerable<A> enumerable) {
+      return "[" + string.Join(", ", enumerable.Select(a => Convert.ToString(a))) + "]";
+    }
+
+    /// <summary>Fisher-Yates shuffle in place, over UnityEngine.Random.</summary>
+    public static void Shuffle<A>(this IList<A> list) {
+      for (var i = list.Count - 1; i > 0; i--) {
+        var j = (int) (UnityEngine.Random.value * (i + 1));
+        if (j > i) j = i;
+        var tmp = list[i];
+        list[i] = list[j];
+        list[j] = tmp;
+      }
+    }
+  }
+}
