@@ -24,7 +24,7 @@ namespace UnityEngine {
     }
   }
 
-  public static class Application {
+  public static partial class Application {
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
     public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
@@ -48,7 +48,7 @@ namespace UnityEngine {
     }
   }
 
-  public static class Screen {
+  public static partial class Screen {
     public static int width, height;
     public static float dpi;
     public static bool autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortrait, autorotateToPortraitUpsideDown;
@@ -93,7 +93,7 @@ namespace UnityEngine {
     public static void Save() {}
   }
 
-  public static class Debug {
+  public static partial class Debug {
     public static bool isDebugBuild = true;
     /// <summary>What the player prints; the console by default.</summary>
     public static Action<string> output = Console.WriteLine;
@@ -112,7 +112,7 @@ namespace UnityEngine {
     }
   }
 
-  public static class Input {
+  public static partial class Input {
     static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
     static readonly HashSet<int> mouseHeld = new HashSet<int>();
     static int downFrame = -1;
@@ -151,7 +151,7 @@ namespace UnityEngine {
     public static bool enabled = true;
   }
 
-  public static class Resources {
+  public static partial class Resources {
     static readonly Dictionary<string, Func<Object>> assets = new Dictionary<string, Func<Object>>();
 
     /// <summary>For stand-ins and the host: what Load answers for a path.</summary>
@@ -166,7 +166,7 @@ namespace UnityEngine {
 
   public class AudioClip : Object {}
 
-  public class Camera : Behaviour {
+  public partial class Camera : Behaviour {
     public static Camera main {
       get {
         foreach (var c in Object.FindObjectsOfType<Camera>()) if (c.CompareTag("MainCamera")) return c;

@@ -8,7 +8,7 @@ using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
-  public class Object {
+  public partial class Object {
     string _name;
     internal bool destroyed;
 
@@ -61,7 +61,7 @@ namespace UnityEngine {
         .ToArray();
   }
 
-  public sealed class GameObject : Object {
+  public sealed partial class GameObject : Object {
     internal readonly List<Component> components = new List<Component>();
     bool _activeSelf = true;
     internal bool persistent, isAsset;
@@ -141,7 +141,7 @@ namespace UnityEngine {
     }
   }
 
-  public class Component : Object {
+  public partial class Component : Object {
     public GameObject gameObject { get; internal set; }
     public Transform transform => gameObject.transform;
     public string tag { get => gameObject.tag; set => gameObject.tag = value; }
@@ -155,7 +155,7 @@ namespace UnityEngine {
     public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
   }
 
-  public class Behaviour : Component {
+  public partial class Behaviour : Component {
     bool _enabled = true;
     public bool enabled {
       get => _enabled;
@@ -169,7 +169,7 @@ namespace UnityEngine {
     public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
   }
 
-  public class MonoBehaviour : Behaviour {
+  public partial class MonoBehaviour : Behaviour {
     internal bool awoken, started;
 
     public Coroutine StartCoroutine(IEnumerator routine) => Player.startCoroutine(this, routine);
@@ -179,7 +179,7 @@ namespace UnityEngine {
     public static void print(object message) { Debug.Log(message); }
   }
 
-  public class Transform : Component, IEnumerable {
+  public partial class Transform : Component, IEnumerable {
     Transform _parent;
     internal List<Transform> children = new List<Transform>();
     public Vector3 localPosition;
