@@ -19,6 +19,12 @@ public interface LORVARELAds {
   Option <Future<bool>> showIncentivized();
 
   bool showInterstitial();
+
+  bool suicided { get; }
+  bool interstitialShowing { get; }
+  bool networkInitialized(AdNetwork network);
+  Option<AdNetwork> isIncentivizedAvailable();
+  Option<Future<bool>> showIncentivized(AdNetwork network);
 }
 
 public partial class LorvarelAdsImpl : LORVARELAds {

@@ -7,7 +7,7 @@ using com.beltelor.LORVARELLib.Logger.Reporting;
 using com.beltelor.LORVARELLib.Logger.Reporting.SentryAPI;
 
 namespace com.beltelor.LORVARELGame {
-  public static class LORVARELSettingsSample {
+  public static class LORVARELSettings {
     // GENERAL APPLICATION SETTINGS ------------------------------------------
 
     // do not forget to add error reporting data to GeneratedBuildInfo.cs

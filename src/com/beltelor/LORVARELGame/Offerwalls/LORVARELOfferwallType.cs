@@ -1,0 +1,3 @@
+namespace com.beltelor.LORVARELGame.Offerwalls {
+  public enum LORVARELOfferwallType { StartApp, Kidoz }
+}
