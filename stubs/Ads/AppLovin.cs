@@ -1,6 +1,6 @@
 // Stand-in for the AppLovin Unity plugin: its default plugin records the SDK key and listener, shows
 // and hides the banner, and a preloaded interstitial is ready at once (none while `fill` is off).
-// No messages are sent to the listener object.
+// Its events go to the listener object as the message onAppLovinEventReceived(event).
 using UnityEngine;
 
 public class AppLovin {
@@ -28,10 +28,22 @@ public class AppLovin {
     bannerVertical = vertical;
   }
 
-  public void showAd() { bannerShown = true; }
+  void send(string ev) {
+    foreach (var t in Object.FindObjectsOfType<Transform>())
+      if (t.gameObject.name == adListener) t.gameObject.SendMessage("onAppLovinEventReceived", ev);
+  }
+
+  public void showAd() {
+    bannerShown = true;
+    send("DISPLAYEDBANNER");
+  }
+
   public void hideAd() { bannerShown = false; }
 
-  public void preloadInterstitial() { interstitialReady = fill; }
+  public void preloadInterstitial() {
+    interstitialReady = fill;
+    send(fill ? "LOADEDINTER" : "LOADINTERFAILED");
+  }
 
   public bool hasPreloadedInterstitial() => interstitialReady;
 
@@ -39,5 +51,7 @@ public class AppLovin {
     if (!interstitialReady) return;
     interstitialReady = false;
     interstitialsShown++;
+    send("DISPLAYEDINTER");
+    send("HIDDENINTER");
   }
 }
