@@ -1,7 +1,6 @@
 using com.beltelor.LORVARELGame.Config;
 using com.beltelor.LORVARELGame.Utilities;
 using com.beltelor.LORVARELLib.Android;
-using com.beltelor.LORVARELLib.Android.Util;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
