@@ -6,6 +6,7 @@ using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Config;
 using com.beltelor.LORVARELGame.Offerwalls;
+using com.beltelor.LORVARELGame.Utilities;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Configuration;
 using com.beltelor.LORVARELLib.Extensions;

@@ -4,6 +4,7 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Logger.Reporting;
+using static com.beltelor.LORVARELGame.LORVARELGame;
 using com.beltelor.LORVARELLib.Logger.Reporting.SentryAPI;
 
 namespace com.beltelor.LORVARELGame {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using com.beltelor.LORVARELGame.Config;
-using com.beltelor.LORVARELGame.Lenses.Internal;
 using com.beltelor.LORVARELLib;
 using com.beltelor.LORVARELLib.Android;
-using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Concurrent;
 using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
