@@ -4,7 +4,7 @@ using com.beltelor.LORVARELLib.Extensions;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Logger.Reporting;
-using com.beltelor.LORVARELLib.Logger.Reporting.SentryAPI;
+using static com.beltelor.LORVARELLib.Logger.Reporting.SentryAPI;
 
 namespace com.beltelor.LORVARELGame {
   public static class LORVARELSettingsSample {

@@ -2,7 +2,6 @@ namespace com.beltelor.LORVARELGame.Offerwalls {
   using System.Linq;
   using com.beltelor.LORVARELGame.Config;
   using com.beltelor.LORVARELLib.Concurrent;
-  using com.beltelor.LORVARELLib.Data.Offline;
   using com.beltelor.LORVARELLib.Extensions;
   using com.beltelor.LORVARELLib.Functional;
   using com.beltelor.LORVARELLib.Logger;
