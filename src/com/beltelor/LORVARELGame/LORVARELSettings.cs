@@ -5,7 +5,7 @@ using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Logger.Reporting;
 using static com.beltelor.LORVARELGame.LORVARELGame;
-using com.beltelor.LORVARELLib.Logger.Reporting.SentryAPI;
+using static com.beltelor.LORVARELLib.Logger.Reporting.SentryAPI;
 
 namespace com.beltelor.LORVARELGame {
   public static class LORVARELSettings {
