@@ -366,7 +366,7 @@ public class LORVARELConfig {
                                                          cfg.getString("no-ads-sku")
                                                        ));
     // "always" and "if-not-purchased" map to the same policy.
-    adsEnabledWhen = lorvarelCfg.getSubConfig("ads.enabled-when").mapVal(cfg => {
+    adsEnabledWhen = lorvarelCfg.getSubConfig("ads.enabled-when").mapVal<IConfig, IAdsEnabledWhen>(cfg => {
       switch (cfg.getString("value")) {
       case "never": return new AdsEnabledWhen.Never();
       case "always":

@@ -85,7 +85,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
           return false;
         };
         return new IncentivizedFns(
-          hasIncentivized: new HasIncentivizedFn(() => {
+          check: new HasIncentivizedFn(() => {
             // Only one fetch is started until the next show, because polling hasReady must not
             // restart loading.
             if (!loading) {
@@ -94,7 +94,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
             }
             return rewardedReady();
           }),
-          internalShow: new InternalShowIncentivizedFn(() => {
+          show: new InternalShowIncentivizedFn(() => {
             // This resets the flag so the next readiness poll fetches a new video.
             loading = false;
             AdBuddizBinding.RewardedVideo.Show();

@@ -119,7 +119,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             }
             return false;
           },
-          hideBanner: () => {
+          hide: () => {
             AndroidActivity.runOnUI(() => {
               hide();
               SomaUnityPlugin.setAutoReloadEnabled(false);

@@ -43,7 +43,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             // Always reports success, even before any ad has loaded.
             return true;
           },
-          hideBanner: () => lastType.each(t => ads.removeBanner(convert(t)))
+          hide: () => lastType.each(t => ads.removeBanner(convert(t)))
         )
       );
       

@@ -47,7 +47,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         };
 
         banners = new BannerFns(
-          showBanner: type => {
+          show: type => {
             // Returns false until the first ad has loaded; after that, every show succeeds.
             if (loaded) {
               // Only Bottom maps to the bottom layout; every other type uses the top one.
@@ -61,7 +61,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             }
             else return false;
           },
-          hideBanner: () => banner.Hide()
+          hide: () => banner.Hide()
         );
       }
 

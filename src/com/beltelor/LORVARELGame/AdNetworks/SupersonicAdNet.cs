@@ -81,10 +81,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
               incentivizedVideoWatched = F.none<FutureImpl<bool>>();
             };
             return new IncentivizedFns(
-              has: () => Supersonic.Agent.isRewardedVideoAvailable(),
+              check: () => Supersonic.Agent.isRewardedVideoAvailable(),
               show: () => {
                   if (Supersonic.Agent.isRewardedVideoAvailable()) {
-                      var f = new FutureImpl<bool>(tag: "SupersonicIncentivized");
+                      var f = new FutureImpl<bool>(debugName: "SupersonicIncentivized");
                       // Stored before showing, so a reward event raised during playback finds it.
                       incentivizedVideoWatched = F.some(f);
                       Supersonic.Agent.showRewardedVideo(cfg.incentivizedName);

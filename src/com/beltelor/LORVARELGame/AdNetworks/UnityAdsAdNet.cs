@@ -47,9 +47,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       // Readiness of the incentivized zone is exposed through has.
       var incentivizedFns = incentivizedEnabled.opt(
         () => new IncentivizedFns(
-          has: () => Advertisement.IsReady(config.unityAds.incZoneId),
+          check: () => Advertisement.IsReady(config.unityAds.incZoneId),
           show: () => {
-            var f = new FutureImpl<bool>(tag: "ApplifierIncentivized");
+            var f = new FutureImpl<bool>(debugName: "ApplifierIncentivized");
             var zone = config.unityAds.incZoneId;
             var opts = new ShowOptions {
               resultCallback = result => {

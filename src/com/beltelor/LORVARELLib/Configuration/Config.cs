@@ -16,6 +16,7 @@ namespace com.beltelor.LORVARELLib.Configuration {
     string getString(string key);
     Option<string> optString(string key);
     int getInt(string key);
+    Option<int> optInt(string key);
     float getFloat(string key);
     Option<float> optFloat(string key);
     bool getBool(string key);
@@ -125,6 +126,7 @@ namespace com.beltelor.LORVARELLib.Configuration {
     public string getString(string key) { return get(key, "a string", asString); }
     public Option<string> optString(string key) { return opt(key, "a string", asString); }
     public int getInt(string key) { return get(key, "an int", asInt); }
+    public Option<int> optInt(string key) { return opt(key, "an int", asInt); }
     public float getFloat(string key) { return get(key, "a number", asFloat); }
     public Option<float> optFloat(string key) { return opt(key, "a number", asFloat); }
     public bool getBool(string key) { return get(key, "a bool", asBool); }
