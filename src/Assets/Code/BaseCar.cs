@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Assets.Code.Utils;
 using com.beltelor.LORVARELLib.Concurrent;

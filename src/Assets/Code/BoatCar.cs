@@ -1,4 +1,3 @@
-using System;
 using Assets.Code.Utils;
 using DG.Tweening;
 using UnityEngine;

@@ -1,7 +1,5 @@
 namespace Assets.Code {
-  using com.beltelor.LORVARELLib.Components;
   using com.beltelor.LORVARELLib.Reactive;
-  using DG.Tweening;
   using Models;
   using UnityEngine;
 

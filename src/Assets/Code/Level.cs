@@ -1,8 +1,6 @@
 namespace Assets.Code {
   using System;
-  using Components;
   using Models;
-  using Analytics;
   using com.beltelor.LORVARELLib.Logger;
   using UnityEngine;
 

@@ -6,7 +6,6 @@ namespace Assets.Code {
   using Models;
   using UnityEngine;
   using UnityEngine.UI;
-  using Utils;
 
   internal class LevelButton : MonoBehaviour {
     [SerializeField] Text label;
