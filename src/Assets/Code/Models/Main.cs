@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using com.beltelor.LORVARELGame;
+using com.beltelor.LORVARELGame.Config;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Logger;
 using com.beltelor.LORVARELLib.Reactive;
@@ -24,7 +26,7 @@ namespace Assets.Code.Models {
     }
 
     void Start() {
-      // The framework's setup goes here, once the framework is joined.
+      if (!LORVARELGame.initialized) LORVARELGame.setup(F.none<BatchCfg>());
 
       if (onLoad != null) {
         onLoad();
