@@ -26,6 +26,8 @@ namespace Servers {
     public Servers(int port, string root, Action<string> print) {
       this.root = Path.GetFullPath(root);
       this.print = print;
+      // Each connection is served on a pool thread; enough of them so a burst of hits never waits.
+      ThreadPool.SetMinThreads(64, 64);
       listener = new TcpListener(IPAddress.Loopback, port);
       listener.Start();
       Task.Run(accept);
