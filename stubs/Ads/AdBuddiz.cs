@@ -1,5 +1,6 @@
 // Stand-in for the AdBuddiz Unity SDK: caching loads an interstitial at once and again after each
-// show, a rewarded-video fetch loads one video (both fail while `fill` is off); shows play through.
+// show, a rewarded-video fetch loads one video (both fail while `fill` is off); shows play through,
+// a rewarded video's end coming at the end of the frame, as the SDK's messages do.
 using System;
 using UnityEngine;
 
@@ -75,7 +76,12 @@ public static class AdBuddizBinding {
       }
       ready = false;
       shown++;
-      AdBuddizRewardedVideoManager.didComplete?.Invoke();
+      Action complete = null;
+      complete = () => {
+        Player.afterFrame -= complete;
+        AdBuddizRewardedVideoManager.didComplete?.Invoke();
+      };
+      Player.afterFrame += complete;
     }
   }
 }
