@@ -13,6 +13,7 @@ using UnityEngine.UI;
 static class Program {
   static BaseCar car;
   static Collider2D coin;
+  static Ferr2DT_PathTerrain ground;
 
   static void say(string what) { Console.WriteLine($"[host t={Time.time:F1}] {what}"); }
 
@@ -36,7 +37,7 @@ static class Program {
 
   static void buildLevel(string kind) {
     new GameObject("level").AddComponent<Level>();
-    terrain("ground", 0, Quaternion.identity);
+    ground = terrain("ground", 0, Quaternion.identity);
     terrain("hill", 18, Quaternion.Euler(15, 0, 10));
     coin = thing("coin", 5);
     thing("finish", 500);
@@ -97,6 +98,7 @@ static class Program {
       var second = (int) Time.time;
       Player.frame();
       Thread.Sleep(15);
+      if (Time.frameCount == 1) say($"the ground terrain is on layer {ground.gameObject.layer}");
       if (kind == "boat" && !flipped) Player.message(car.GetComponentInChildren<Trigger2DStay>(), "OnTriggerStay2D", coin);
       if (!flipped) {
         car.body.velocity += car.body.force * Time.deltaTime;
