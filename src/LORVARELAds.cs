@@ -98,7 +98,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
 
     // Without interstitial config, int.MinValue plus a zero cooldown never blocks the time check.
     lastInterstitial =
-      config.interstitials.map(a => 0 - a.cooldownBetweenInterstitials - a.firstInterstitialDelay)
+      config.interstitials.map(a => a.firstInterstitialDelay - a.cooldownBetweenInterstitials)
       .getOrElse(() => int.MinValue);
 
     this.cooldownBetweenInterstitials = config.interstitials.map(a => a.cooldownBetweenInterstitials).getOrElse(() => 0);

@@ -1,5 +1,6 @@
 // Stand-in for the AdBuddiz Unity SDK: caching loads an interstitial at once and again after each
-// show, a rewarded-video fetch loads one video (both fail while `fill` is off); shows play through.
+// show, a rewarded-video fetch loads one video (both fail while `fill` is off); shows play through, a
+// rewarded video's outcome arriving on the next frame as a plugin's message does.
 using System;
 using UnityEngine;
 
@@ -75,7 +76,7 @@ public static class AdBuddizBinding {
       }
       ready = false;
       shown++;
-      AdBuddizRewardedVideoManager.didComplete?.Invoke();
+      AndroidJava.UnityPlayer.sendMessage(() => AdBuddizRewardedVideoManager.didComplete?.Invoke());
     }
   }
 }
