@@ -1,10 +1,10 @@
 // Stand-in for OpenIAB's Unity plugin (namespace OnePF). Billing is supported; an inventory query
 // answers the queried SKUs with their details and no purchase; a purchase fails as cancelled
-// (unpaid). Only a test's own call marks a SKU owned or makes a call fail. Events come on the next frame.
+// (unpaid). Only a test's own call marks a SKU owned or makes a call fail. Events come on the next frame;
+// like TLPIAB's state, answers on their way outlive Player.reset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AndroidJava;
 using UnityEngine;
 
 namespace OnePF {
@@ -15,8 +15,20 @@ namespace OnePF {
     static int queryFailures;
     static Tuple<int, string> purchaseFailure;
     public static bool debugLogging;
+    static readonly List<Action> answers = new List<Action>();
 
     static OpenIAB() {
+      Player.afterFrame += () => {
+        List<Action> now;
+        lock (answers) {
+          now = answers.ToList();
+          answers.Clear();
+        }
+        foreach (var answer in now) {
+          try { answer(); }
+          catch (Exception e) { Debug.LogException(e); }
+        }
+      };
       Player.onReset += () => {
         lock (owned) owned.Clear();
         queryFailures = 0;
@@ -69,7 +81,7 @@ namespace OnePF {
       foreach (var sku in skus) send(() => OpenIABEventManager.transactionRestored(sku));
     }
 
-    static void send(Action action) { UnityPlayer.sendMessage(action); }
+    static void send(Action action) { lock (answers) answers.Add(action); }
   }
 
   public class OpenIABEventManager : MonoBehaviour {
