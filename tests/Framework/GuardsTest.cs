@@ -45,6 +45,7 @@ namespace Tests.Framework {
     public void interactionsAreDisabledWhileAnInterstitialShows() {
       using (var h = new Harness(c => c["ads"]["interstitials"]["services"] = new JsonObject { ["vungle"] = 1 })) {
         var ads = Harness.await(h.start().ads).value.get;
+        Player.runFor(2);
         bool? during = null;
         Vungle.onAdStartedEvent += () => {
           during = LORVARELGame.disableInteractions;
