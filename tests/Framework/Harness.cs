@@ -27,19 +27,24 @@ namespace Tests.Framework {
       Player.reset();
       typeof(LORVARELGame).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
       Application.platform = platform;
-      var free = new TcpListener(IPAddress.Loopback, 0);
-      free.Start();
-      var port = ((IPEndPoint) free.LocalEndpoint).Port;
-      free.Stop();
-      servers = new Servers.Servers(port, root, line => { lock (printed) printed.Add(line); });
-      lock (WWW.hosts) {
-        WWW.hosts.Clear();
-        WWW.hosts["*"] = "127.0.0.1:" + port;
-      }
+      servers = serve(root, printed);
       var config = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "configs-v2/fun-kid-racings.json")));
       editConfig?.Invoke(config["tlpgame"]);
       Directory.CreateDirectory(Path.Combine(root, "configs-v2"));
       File.WriteAllText(Path.Combine(root, "configs-v2/fun-kid-racings.json"), config.ToJsonString());
+    }
+
+    /// <summary>Starts the servers stand-in on a free loopback port, every host name mapped to it.</summary>
+    public static Servers.Servers serve(string root, List<string> printed) {
+      var free = new TcpListener(IPAddress.Loopback, 0);
+      free.Start();
+      var port = ((IPEndPoint) free.LocalEndpoint).Port;
+      free.Stop();
+      lock (WWW.hosts) {
+        WWW.hosts.Clear();
+        WWW.hosts["*"] = "127.0.0.1:" + port;
+      }
+      return new Servers.Servers(port, root, line => { lock (printed) printed.Add(line); });
     }
 
     /// <summary>Builds Main's scene and runs its first frame, which sets the framework up.</summary>

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELLib.ABTest;
@@ -25,15 +23,7 @@ namespace Tests.Lib {
 
     public ServicesTest() {
       Player.reset();
-      var free = new TcpListener(IPAddress.Loopback, 0);
-      free.Start();
-      var port = ((IPEndPoint) free.LocalEndpoint).Port;
-      free.Stop();
-      servers = new Servers.Servers(port, root, line => { lock (printed) printed.Add(line); });
-      lock (WWW.hosts) {
-        WWW.hosts.Clear();
-        WWW.hosts["*"] = "127.0.0.1:" + port;
-      }
+      servers = Tests.Framework.Harness.serve(root, printed);
       Directory.CreateDirectory(Path.Combine(root, "configs-v2"));
       File.WriteAllText(Path.Combine(root, "configs-v2/game.json"), @"{""tlpgame"": {
         ""ads"": {""admob"": {""banner-id"": ""b-1"", ""refresh"": 30, ""child"": true}},
