@@ -5,20 +5,18 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-  public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-  public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+  public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+  public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
   public enum LogType { Error, Assert, Warning, Log, Exception }
-  public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, LeftArrow = 276, RightArrow = 275, UpArrow = 273, DownArrow = 274 }
+  public enum KeyCode { Escape = 27, Space = 32 }
 
   public static class Time {
-    public static float time, deltaTime, unscaledTime, unscaledDeltaTime;
+    public static float time, deltaTime;
     public static float timeScale = 1;
-    public static float fixedDeltaTime = 0.02f;
     public static int frameCount;
-    public static float realtimeSinceStartup => unscaledTime;
 
     internal static void reset() {
-      time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
+      time = deltaTime = 0;
       timeScale = 1;
       frameCount = 0;
     }
@@ -34,7 +32,6 @@ namespace UnityEngine {
     public static string productName = "Game";
     public static event LogCallback logMessageReceived;
 
-    public static void LoadLevel(string name) { Player.queueSceneLoad(name, additive: false); }
     public static void LoadLevelAdditive(string name) { Player.queueSceneLoad(name, additive: true); }
 
     internal static void log(string condition, string stackTrace, LogType type) {
@@ -53,7 +50,6 @@ namespace UnityEngine {
     public static float dpi;
     public static bool autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortrait, autorotateToPortraitUpsideDown;
     public static int sleepTimeout;
-    public static ScreenOrientation orientation;
 
     static Screen() { reset(); }
 
@@ -62,14 +58,8 @@ namespace UnityEngine {
       height = 720;
       dpi = 320;
       sleepTimeout = 0;
-      orientation = ScreenOrientation.LandscapeLeft;
       autorotateToLandscapeLeft = autorotateToLandscapeRight = autorotateToPortrait = autorotateToPortraitUpsideDown = true;
     }
-  }
-
-  public static class SleepTimeout {
-    public const int NeverSleep = -1;
-    public const int SystemSetting = -2;
   }
 
   public static class PlayerPrefs {
@@ -83,12 +73,8 @@ namespace UnityEngine {
 
     public static string GetString(string key, string defaultValue = "") => get(key, defaultValue);
     public static int GetInt(string key, int defaultValue = 0) => get(key, defaultValue);
-    public static float GetFloat(string key, float defaultValue = 0) => get(key, defaultValue);
     public static void SetString(string key, string value) { set(key, value); }
     public static void SetInt(string key, int value) { set(key, value); }
-    public static void SetFloat(string key, float value) { set(key, value); }
-    public static bool HasKey(string key) { lock (values) return values.ContainsKey(key); }
-    public static void DeleteKey(string key) { lock (values) values.Remove(key); }
     public static void DeleteAll() { lock (values) values.Clear(); }
     public static void Save() {}
   }
@@ -137,7 +123,6 @@ namespace UnityEngine {
     /// <summary>True in the frame the key went down.</summary>
     public static bool GetKeyDown(KeyCode key) => downFrame == Time.frameCount && down.Contains(key);
     public static bool GetMouseButton(int button) => mouseHeld.Contains(button);
-    public static bool anyKey => held.Count > 0 || mouseHeld.Count > 0;
 
     internal static void reset() {
       held.Clear();

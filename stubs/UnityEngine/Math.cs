@@ -13,9 +13,6 @@ namespace UnityEngine {
     }
 
     public static Vector2 zero => new Vector2(0, 0);
-    public static Vector2 one => new Vector2(1, 1);
-    public static Vector2 right => new Vector2(1, 0);
-    public static Vector2 up => new Vector2(0, 1);
 
     public float magnitude => (float) Math.Sqrt(x * x + y * y);
     public float sqrMagnitude => x * x + y * y;
@@ -25,9 +22,6 @@ namespace UnityEngine {
         return m > 1e-5f ? new Vector2(x / m, y / m) : zero;
       }
     }
-
-    public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-    public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 
     public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -56,13 +50,10 @@ namespace UnityEngine {
       this.z = z;
     }
 
-    public Vector3(float x, float y) : this(x, y, 0) {}
-
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
     public static Vector3 right => new Vector3(1, 0, 0);
     public static Vector3 up => new Vector3(0, 1, 0);
-    public static Vector3 forward => new Vector3(0, 0, 1);
 
     public float magnitude => (float) Math.Sqrt(x * x + y * y + z * z);
     public float sqrMagnitude => x * x + y * y + z * z;
@@ -76,7 +67,6 @@ namespace UnityEngine {
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) =>
       new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -134,7 +124,6 @@ namespace UnityEngine {
         }
         return new Vector3(wrap(ex * Mathf.Rad2Deg), wrap(ey * Mathf.Rad2Deg), wrap(ez * Mathf.Rad2Deg));
       }
-      set { this = Euler(value); }
     }
 
     static float wrap(float degrees) {
@@ -169,19 +158,12 @@ namespace UnityEngine {
     public const float Epsilon = float.Epsilon;
 
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     public static float Max(float a, float b) => Math.Max(a, b);
-    public static float Min(float a, float b) => Math.Min(a, b);
     public static float Sqrt(float f) => (float) Math.Sqrt(f);
     public static float Sin(float f) => (float) Math.Sin(f);
-    public static float Cos(float f) => (float) Math.Cos(f);
-    public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-    public static float Clamp01(float v) => Clamp(v, 0, 1);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+    public static float Lerp(float a, float b, float t) => a + (b - a) * (t < 0 ? 0 : t > 1 ? 1 : t);
     public static bool Approximately(float a, float b) =>
       Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
-    public static int RoundToInt(float f) => (int) Math.Round(f);
-    public static int FloorToInt(float f) => (int) Math.Floor(f);
   }
 
   public struct Rect {
@@ -196,9 +178,6 @@ namespace UnityEngine {
 
     public float xMin => x;
     public float yMin => y;
-    public float xMax => x + width;
-    public float yMax => y + height;
-    public Vector2 center => new Vector2(x + width / 2, y + height / 2);
 
     public override string ToString() => $"(x:{x:F2}, y:{y:F2}, width:{width:F2}, height:{height:F2})";
   }
@@ -215,7 +194,6 @@ namespace UnityEngine {
 
     public static Color white => new Color(1, 1, 1, 1);
     public static Color black => new Color(0, 0, 0, 1);
-    public static Color clear => new Color(0, 0, 0, 0);
 
     public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
     public static bool operator !=(Color x, Color y) => !(x == y);
@@ -225,7 +203,7 @@ namespace UnityEngine {
   }
 
   public static class Random {
-    static System.Random rng = new System.Random();
+    static readonly System.Random rng = new System.Random();
 
     /// <summary>Between 0 and 1, both included.</summary>
     public static float value {
@@ -237,7 +215,5 @@ namespace UnityEngine {
     public static int Range(int min, int max) {
       lock (rng) return max <= min ? min : rng.Next(min, max);
     }
-
-    public static void InitState(int seed) { rng = new System.Random(seed); }
   }
 }

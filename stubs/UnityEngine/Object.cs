@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine {
   public partial class Object {
@@ -46,7 +45,6 @@ namespace UnityEngine {
 
     /// <summary>Destroyed at the end of the frame, as in Unity.</summary>
     public static void Destroy(Object obj) { Player.destroy(obj, immediate: false); }
-    public static void DestroyImmediate(Object obj) { Player.destroy(obj, immediate: true); }
 
     public static T FindObjectOfType<T>() where T : Object => (T) FindObjectOfType(typeof(T));
     public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
@@ -79,12 +77,11 @@ namespace UnityEngine {
 
     internal GameObject cloneEmpty() => new GameObject(this);
 
-    public GameObject(string name, params Type[] components) {
+    public GameObject(string name) {
       this.name = name;
       var t = new Transform();
       attach(t);
       Player.register(this);
-      foreach (var type in components) AddComponent(type);
     }
 
     public Transform transform => (Transform) components[0];
@@ -174,12 +171,9 @@ namespace UnityEngine {
 
     public Coroutine StartCoroutine(IEnumerator routine) => Player.startCoroutine(this, routine);
     public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-    public void StopAllCoroutines() { Player.stopCoroutines(this); }
-
-    public static void print(object message) { Debug.Log(message); }
   }
 
-  public partial class Transform : Component, IEnumerable {
+  public partial class Transform : Component {
     Transform _parent;
     internal List<Transform> children = new List<Transform>();
     public Vector3 localPosition;
@@ -211,10 +205,6 @@ namespace UnityEngine {
     }
 
     public Transform root => _parent == null ? this : _parent.root;
-    public int childCount => children.Count;
-    public Transform GetChild(int index) => children[index];
-    public Transform Find(string n) => children.FirstOrDefault(c => c.gameObject.name == n);
-    public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
     public Vector3 position {
       get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
@@ -239,8 +229,6 @@ namespace UnityEngine {
     public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 
     public Vector3 right => rotation * Vector3.right;
-    public Vector3 up => rotation * Vector3.up;
-    public Vector3 forward => rotation * Vector3.forward;
 
     public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
     public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
@@ -270,8 +258,6 @@ namespace UnityEngine {
     internal readonly float seconds;
     public WaitForSeconds(float seconds) { this.seconds = seconds; }
   }
-
-  public sealed class WaitForEndOfFrame : YieldInstruction {}
 
   [AttributeUsage(AttributeTargets.Field)]
   public sealed class SerializeField : Attribute {}

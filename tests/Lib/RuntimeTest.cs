@@ -47,7 +47,11 @@ namespace Tests.Lib {
       b.completeSuccess(2);
       Assert.Equal(F.some(2), first.pureValue);
 
-      var allFail = Future.firstOfSuccessful(new[] { Future.unsuccessful<int>(new Exception("x")), Future.unsuccessful<int>(new Exception("y")) });
+      var x = new FutureImpl<int>();
+      var y = new FutureImpl<int>();
+      var allFail = Future.firstOfSuccessful(new Future<int>[] { x, y });
+      x.completeError(new Exception("x"));
+      y.completeError(new Exception("y"));
       Assert.Equal("y", allFail.value.get.exception.get.Message);
       Assert.Equal(F.some(5), allFail.recover(e => F.some(5)).pureValue);
       Assert.Equal("y", allFail.recover(e => F.none<int>()).value.get.exception.get.Message);
@@ -87,7 +91,7 @@ namespace Tests.Lib {
     public void nextFrameAndWithDelayRunOnTheirFrame() {
       int nextFrameAt = -1, delayedAt = -1;
       Player.frame();
-      ASync.NextFrame(() => nextFrameAt = Time.frameCount);
+      ASync.NextFrame(new GameObject().AddComponent<Assets.Code.Utils.Trigger2D>(), () => nextFrameAt = Time.frameCount);
       ASync.WithDelay(0.5f, () => delayedAt = Time.frameCount);
       Player.runFor(1);
       Assert.Equal(2, nextFrameAt);

@@ -28,8 +28,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       return behaviour.StartCoroutine(coroutine);
     }
 
-    public static Coroutine NextFrame(Action action) { return NextFrame(behaviour, action); }
-
     public static Coroutine NextFrame(MonoBehaviour behaviour, Action action) {
       return behaviour.StartCoroutine(nextFrameEnumerator(action));
     }
@@ -39,11 +37,9 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       action();
     }
 
-    public static Coroutine WithDelay(float seconds, Action action) { return WithDelay(seconds, behaviour, action); }
-
     /// <summary>Runs the action after the given seconds of game time.</summary>
-    public static Coroutine WithDelay(float seconds, MonoBehaviour behaviour, Action action) {
-      return behaviour.StartCoroutine(withDelayEnumerator(seconds, action));
+    public static Coroutine WithDelay(float seconds, Action action) {
+      return StartCoroutine(withDelayEnumerator(seconds, action));
     }
 
     static IEnumerator withDelayEnumerator(float seconds, Action action) {

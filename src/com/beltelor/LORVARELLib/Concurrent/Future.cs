@@ -143,12 +143,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       return f;
     }
 
-    public static Future<A> unsuccessful<A>(Exception error) {
-      var f = new FutureImpl<A>();
-      f.completeError(error);
-      return f;
-    }
-
     /// <summary>
     /// Fails with the made exception when the future has not completed within the given seconds of
     /// game time.

@@ -22,10 +22,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
     public Option<A> value { get { return isSuccess ? F.some(_value) : F.none<A>(); } }
     public Option<Exception> exception { get { return F.opt(_exception); } }
 
-    public B fold<B>(Fn<A, B> onValue, Fn<Exception, B> onException) {
-      return isSuccess ? onValue(_value) : onException(_exception);
-    }
-
     public void voidFold(Act<A> onValue, Act<Exception> onException) {
       if (isSuccess) onValue(_value);
       else onException(_exception);

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Extensions {
@@ -10,7 +9,7 @@ namespace com.beltelor.LORVARELLib.Extensions {
     }
 
     public static T getComponentInChildren<T>(this GameObject go, bool includeInactive) where T : Component {
-      return go.GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+      return go.GetComponentInChildren<T>(includeInactive);
     }
   }
 }

@@ -55,8 +55,6 @@ namespace com.beltelor.LORVARELLib.Functional {
     }
     public override bool Equals(object obj) { return obj is Option<A> && Equals((Option<A>) obj); }
     public override int GetHashCode() { return isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0; }
-    public static bool operator ==(Option<A> a, Option<A> b) { return a.Equals(b); }
-    public static bool operator !=(Option<A> a, Option<A> b) { return !a.Equals(b); }
 
     public override string ToString() { return isSome ? "Some(" + value + ")" : "None"; }
   }

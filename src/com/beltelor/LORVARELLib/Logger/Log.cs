@@ -11,18 +11,15 @@ namespace com.beltelor.LORVARELLib.Logger {
 
     public static bool isDebug { get { return level >= Level.DEBUG; } }
     public static bool isInfo { get { return level >= Level.INFO; } }
-    public static bool isWarn { get { return level >= Level.WARN; } }
-    public static bool isError { get { return level >= Level.ERROR; } }
 
     /// <summary>Debug logging that stays in release builds.</summary>
     public static void rdebug(object o) { if (isDebug) Debug.Log("[DEBUG]> " + o); }
-    public static void debug(object o) { if (isDebug && Debug.isDebugBuild) Debug.Log("[DEBUG]> " + o); }
     public static void info(object o) { if (isInfo) Debug.Log("[INFO]> " + o); }
-    public static void warn(object o) { if (isWarn) Debug.LogWarning("[WARN]> " + o); }
+    public static void warn(object o) { if (level >= Level.WARN) Debug.LogWarning("[WARN]> " + o); }
 
     /// <summary>An exception goes to Unity as an exception, so error reporting sees it.</summary>
     public static void error(object o) {
-      if (!isError) return;
+      if (level < Level.ERROR) return;
       var e = o as Exception;
       if (e != null) Debug.LogException(e);
       else Debug.LogError("[ERROR]> " + o);

@@ -3,7 +3,6 @@ using com.beltelor.LORVARELLib.Functional;
 
 namespace com.beltelor.LORVARELLib.Reactive {
   public interface ISubscription {
-    bool isSubscribed { get; }
     void unsubscribe();
   }
 
@@ -13,7 +12,7 @@ namespace com.beltelor.LORVARELLib.Reactive {
 
   public class Subscription : ISubscription {
     readonly Act onUnsubscribe;
-    public bool isSubscribed { get; private set; }
+    bool isSubscribed;
 
     public Subscription(Act onUnsubscribe) {
       this.onUnsubscribe = onUnsubscribe;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Threads {
@@ -11,13 +10,9 @@ namespace com.beltelor.LORVARELLib.Threads {
   public static class OnMainThread {
     static readonly Queue<Action> actions = new Queue<Action>();
     static Pump pump;
-    static Thread mainThread;
-
-    public static bool isMainThread { get { return Thread.CurrentThread == mainThread; } }
 
     public static void init() {
       if (pump != null) return;
-      mainThread = Thread.CurrentThread;
       var go = new GameObject("OnMainThread");
       UnityEngine.Object.DontDestroyOnLoad(go);
       pump = go.AddComponent<Pump>();
