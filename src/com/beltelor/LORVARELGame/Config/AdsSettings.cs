@@ -1,9 +1,9 @@
 namespace com.beltelor.LORVARELGame.Config {
   using System.Collections.ObjectModel;
-  using System.Linq;
   using com.beltelor.LORVARELGame.Offerwalls;
   using com.beltelor.LORVARELLib.Concurrent;
   using com.beltelor.LORVARELLib.Configuration;
+  using com.beltelor.LORVARELLib.Extensions;
   using com.beltelor.LORVARELLib.Functional;
 
   public struct BannerCfg {
@@ -69,16 +69,7 @@ namespace com.beltelor.LORVARELGame.Config {
 
     /// <summary>A type picked by the entries' weights; none when there are none.</summary>
     public Option<LORVARELOfferwallType> randomType {
-      get {
-        var total = entries.Sum(e => e.weight);
-        if (total <= 0) return F.none<LORVARELOfferwallType>();
-        var pick = UnityEngine.Random.Range(0f, total);
-        foreach (var entry in entries) {
-          if (pick < entry.weight) return F.some(entry.type);
-          pick -= entry.weight;
-        }
-        return F.some(entries.Last(e => e.weight > 0).type);
-      }
+      get { return entries.pickByWeight(e => e.weight, UnityEngine.Random.value).map(e => e.type); }
     }
 
     public override string ToString() {

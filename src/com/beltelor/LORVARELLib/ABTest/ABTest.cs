@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using com.beltelor.LORVARELLib.Configuration;
+using com.beltelor.LORVARELLib.Extensions;
 
 namespace com.beltelor.LORVARELLib.ABTest {
   public class ABTestVariant {
@@ -39,12 +40,7 @@ namespace com.beltelor.LORVARELLib.ABTest {
     }
 
     public ABTestVariant getAssignedVariant(string clientId) {
-      var point = hashFraction(name + "|" + clientId) * variants.Sum(v => v.weight);
-      foreach (var variant in variants) {
-        if (point < variant.weight) return variant;
-        point -= variant.weight;
-      }
-      return variants.Last(v => v.weight > 0);
+      return variants.pickByWeight(v => v.weight, hashFraction(name + "|" + clientId)).get;
     }
 
     /// <summary>A fraction in [0, 1) that depends only on the text.</summary>

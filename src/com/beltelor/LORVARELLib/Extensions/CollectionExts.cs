@@ -23,6 +23,21 @@ namespace com.beltelor.LORVARELLib.Extensions {
       return "[" + string.Join(", ", enumerable.Select(a => Convert.ToString(a))) + "]";
     }
 
+    /// <summary>
+    /// The item found at the fraction (0..1) of the items' total weight; none when no item has weight.
+    /// </summary>
+    public static Option<A> pickByWeight<A>(this IList<A> items, Fn<A, float> weight, double fraction) {
+      var point = fraction * items.Sum(a => weight(a));
+      var last = F.none<A>();
+      foreach (var item in items) {
+        if (weight(item) <= 0) continue;
+        last = F.some(item);
+        if (point < weight(item)) break;
+        point -= weight(item);
+      }
+      return last;
+    }
+
     /// <summary>Fisher-Yates shuffle in place, over UnityEngine.Random.</summary>
     public static void Shuffle<A>(this IList<A> list) {
       for (var i = list.Count - 1; i > 0; i--) {
