@@ -119,7 +119,6 @@ static class Program {
         main.selectedWorld.value = main.worlds[1];
         var background = (Ferr2DT_PathTerrain) Player.getField(UnityEngine.Object.FindObjectOfType<Empty>(), "path");
         say($"world switched; the background terrain is now {background.TerrainMaterial.name}");
-        PlayerPrefs.SetInt("world1.unlockedLevels", 1);
         var buttons = UnityEngine.Object.FindObjectsOfType<LevelButton>();
         for (var i = 0; i < buttons.Length; i++) {
           buttons[i].init(i + 1);
