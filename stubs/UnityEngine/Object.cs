@@ -245,6 +245,7 @@ namespace UnityEngine {
     internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal object waitingOn;
     internal bool done, stopped;
+    internal int yieldedInFrame;
 
     internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
       this.owner = owner;

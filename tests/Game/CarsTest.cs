@@ -37,6 +37,12 @@ namespace Tests.Game {
     }
   }
 
+  /// <summary>Runs the car's init from a component's Start, as Main's test mode does.</summary>
+  class InitOnStart : MonoBehaviour {
+    public BaseCar car;
+    void Start() { car.init(); }
+  }
+
   public class CarsTest {
     public CarsTest() { Player.reset(); }
 
@@ -131,8 +137,10 @@ namespace Tests.Game {
 
     [Fact]
     public void coinOnceAndParticlesNextFrame() {
-      var car = Build.car<Car>();
+      var car = Build.car<Car>(init: false);
+      car.gameObject.AddComponent<InitOnStart>().car = car;
       var dust = car.GetComponentInChildren<ParticleSystem>(true);
+      Player.frame();
       Assert.False(dust.gameObject.activeSelf || dust.enableEmission);
       Player.frame();
       Assert.True(dust.gameObject.activeSelf && dust.enableEmission && dust.isPlaying);
