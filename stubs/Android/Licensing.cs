@@ -8,7 +8,7 @@ namespace AndroidJava {
   [JavaClass("com.android.vending.licensing.ILicensingService")]
   public class LicensingService {
     public const string ACTION = "com.android.vending.licensing.ILicensingService";
-    public const int NOT_LICENSED = 0x231;
+    public const int NOT_LICENSED = 0x1;
 
     public void checkLicense(long nonce, string packageName, ResultListener listener) {
       var signedData = $"{NOT_LICENSED}|{nonce}|{packageName}|{UnityPlayer.currentActivity.versionCode}||" +

@@ -30,7 +30,10 @@ namespace com.beltelor.LORVARELGame.Android {
       }
       // Signed data: responseCode|nonce|packageName|versionCode|userId|timestamp
       var fields = response.signedData.Split(':')[0].Split('|');
-      if (fields.Length < 6 || fields[1] != response.nonce.ToString() || fields[2] != response.packageName)
+      if (
+        fields.Length < 6 || fields[0] != response.responseCode.ToString() || fields[1] != response.nonce.ToString() ||
+        fields[2] != response.packageName || fields[3] != response.versionCode
+      )
         throw new Exception("Signed data does not match the request: " + response);
       return response;
     }
