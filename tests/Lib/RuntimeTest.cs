@@ -21,6 +21,11 @@ namespace Tests.Lib {
       Player.runFor(0.5f);
       Assert.Equal(60f, FPS.fps.value, 1);
       Assert.Equal(2, published.Count);
+      Time.timeScale = 0;
+      Player.frames(3);
+      Time.timeScale = 0.5f;
+      Player.runFor(0.5f);
+      Assert.Equal(60f, FPS.fps.value, 1);
     }
 
     [Fact]

@@ -22,9 +22,12 @@ namespace com.beltelor.LORVARELLib.Utilities {
     static IEnumerator update() {
       while (true) {
         // deltaTime is scaled, so multiplying by timeScale gives the real rate. For example,
-        // timeScale 0.5 and deltaTime 0.0083 give about 60.
-        accum += Time.timeScale / Time.deltaTime;
-        ++frames;
+        // timeScale 0.5 and deltaTime 0.0083 give about 60. A paused frame (deltaTime 0) has no
+        // rate and is not counted.
+        if (Time.deltaTime > 0) {
+          accum += Time.timeScale / Time.deltaTime;
+          ++frames;
+        }
         yield return null;
       }
     }
