@@ -238,7 +238,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
     // The enumerator lives in a field, so each call resumes where the last one stopped, rotating
     // networks across calls. Repeated networks still count toward maxTries, so a cycling
     // enumerator cannot loop forever.
-    while (found.isEmpty && networks.MoveNext() && attempts < maxTries) {
+    while (found.isEmpty && attempts < maxTries && networks.MoveNext()) {
       attempts++;
       var network = networks.Current;
       // A network is tried at most once per call even if the enumerator yields it again.

@@ -82,7 +82,7 @@ public class LORVARELConfig {
               // compare equal. A reply with no comma makes arr[1] throw, which fails this future
               // and lets another geocoding service win.
               var arr = www.text.Replace("\"", "").Split(',');
-              return new GeocodeResult(arr[0], arr[1].ToLower());
+              return new GeocodeResult(arr[0], arr[1].ToLowerInvariant());
             }),
       geocodingTimeout,
       () => {

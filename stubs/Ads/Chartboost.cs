@@ -1,5 +1,6 @@
 // Stand-in for the Chartboost Unity SDK (ChartboostSDK): caching makes an interstitial or rewarded
-// video ready (or fails while `fill` is off); a show plays through at once, firing its events.
+// video ready (or fails while `fill` is off); a show plays through at once, firing its events (a
+// rewarded video is dismissed before its end while `watchToEnd` is off).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -38,6 +39,8 @@ namespace ChartboostSDK {
   public class Chartboost : MonoBehaviour {
     /// <summary>For tests: while false, every cache request fails with NoAdFound.</summary>
     public static bool fill = true;
+    /// <summary>For tests: while false, the user dismisses a rewarded video before its end.</summary>
+    public static bool watchToEnd = true;
     /// <summary>The reward a completed rewarded video reports, as the dashboard would set it.</summary>
     public static int reward = 1;
     public static bool autoCacheAds = true;
@@ -56,7 +59,7 @@ namespace ChartboostSDK {
 
     static Chartboost() {
       Player.onReset += () => {
-        fill = autoCacheAds = true; reward = 1; interstitialsShown = rewardedVideosShown = 0;
+        fill = watchToEnd = autoCacheAds = true; reward = 1; interstitialsShown = rewardedVideosShown = 0;
         interstitials.Clear(); rewardedVideos.Clear(); impressionVisible = false;
         didDismissInterstitial = didCloseInterstitial = didClickInterstitial = didCacheInterstitial =
           didDisplayInterstitial = didDismissMoreApps = didCloseMoreApps = didClickMoreApps = didCacheMoreApps =
@@ -105,7 +108,7 @@ namespace ChartboostSDK {
       rewardedVideosShown++;
       impressionVisible = true;
       didDisplayRewardedVideo?.Invoke(location);
-      didCompleteRewardedVideo?.Invoke(location, reward);
+      if (watchToEnd) didCompleteRewardedVideo?.Invoke(location, reward);
       impressionVisible = false;
       didDismissRewardedVideo?.Invoke(location);
       didCloseRewardedVideo?.Invoke(location);

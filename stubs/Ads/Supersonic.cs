@@ -1,11 +1,14 @@
 // Stand-in for the Supersonic Unity SDK (Supersonic.Agent, SupersonicEvents): after init an
-// interstitial and a rewarded video are available (none while `fill` is off); shows play through.
+// interstitial and a rewarded video are available (none while `fill` is off); shows play through
+// (a rewarded video is closed before its end while `watchToEnd` is off).
 using System;
 using UnityEngine;
 
 public class Supersonic {
   /// <summary>For tests: while false, nothing is available.</summary>
   public static bool fill = true;
+  /// <summary>For tests: while false, the user closes a rewarded video before its end.</summary>
+  public static bool watchToEnd = true;
   public static Supersonic Agent { get; private set; } = new Supersonic();
 
   public bool started, rewardedVideoInitialized, interstitialInitialized;
@@ -14,13 +17,14 @@ public class Supersonic {
 
   static Supersonic() {
     Player.onReset += () => {
-      fill = true;
+      fill = watchToEnd = true;
       Agent = new Supersonic();
       SupersonicEvents.onVideoEndEvent = SupersonicEvents.onVideoStartEvent = SupersonicEvents.onInterstitialAdClickedEvent =
-        SupersonicEvents.onInterstitialAdClosedEvent = SupersonicEvents.onInterstitialShowSuccessEvent = null;
+        SupersonicEvents.onInterstitialAdClosedEvent = SupersonicEvents.onInterstitialShowSuccessEvent =
+        SupersonicEvents.onRewardedVideoAdClosedEvent = null;
       SupersonicEvents.onVideoAvailabilityChangedEvent = SupersonicEvents.onInterstitialAvailabilityEvent = null;
       SupersonicEvents.onInterstitialInitFailEvent = SupersonicEvents.onInterstitialShowFailEvent =
-        SupersonicEvents.onRewardedVideoAdRewardedEvent = null;
+        SupersonicEvents.onRewardedVideoAdRewardedEvent = SupersonicEvents.onRewardedVideoShowFailEvent = null;
     };
   }
 
@@ -55,18 +59,25 @@ public class Supersonic {
   public bool isRewardedVideoAvailable() => rewardedVideoInitialized && fill;
 
   public void showRewardedVideo(string placement) {
-    if (!isRewardedVideoAvailable()) return;
+    if (!isRewardedVideoAvailable()) {
+      SupersonicEvents.onRewardedVideoShowFailEvent?.Invoke("No ad available");
+      return;
+    }
     lastPlacement = placement;
     rewardedVideosShown++;
     SupersonicEvents.onVideoStartEvent?.Invoke();
-    SupersonicEvents.onVideoEndEvent?.Invoke();
-    SupersonicEvents.onRewardedVideoAdRewardedEvent?.Invoke(placement);
+    if (watchToEnd) {
+      SupersonicEvents.onVideoEndEvent?.Invoke();
+      SupersonicEvents.onRewardedVideoAdRewardedEvent?.Invoke(placement);
+    }
+    SupersonicEvents.onRewardedVideoAdClosedEvent?.Invoke();
   }
 }
 
 public class SupersonicEvents : MonoBehaviour {
   public static Action onVideoEndEvent, onVideoStartEvent, onInterstitialAdClickedEvent, onInterstitialAdClosedEvent,
-    onInterstitialShowSuccessEvent;
+    onInterstitialShowSuccessEvent, onRewardedVideoAdClosedEvent;
   public static Action<bool> onVideoAvailabilityChangedEvent, onInterstitialAvailabilityEvent;
-  public static Action<string> onInterstitialInitFailEvent, onInterstitialShowFailEvent, onRewardedVideoAdRewardedEvent;
+  public static Action<string> onInterstitialInitFailEvent, onInterstitialShowFailEvent, onRewardedVideoAdRewardedEvent,
+    onRewardedVideoShowFailEvent;
 }

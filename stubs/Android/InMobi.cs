@@ -1,13 +1,13 @@
 // Stand-in for InMobi's Java interstitial (com.inmobi.monetization.IMInterstitial): a load makes it
-// ready (or fails while fill is off), a show plays through at once; its listeners are called back
-// by method name.
+// ready (or fails while fill is off), a show plays through at once (dismissed before its end while
+// watchToEnd is off); its listeners are called back by method name.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace AndroidJava {
   [JavaClass("com.inmobi.monetization.IMInterstitial")]
   public class IMInterstitial {
-    public static bool fill = true;
+    public static bool fill = true, watchToEnd = true;
     public enum State { INIT, LOADING, READY, ACTIVE }
     public enum ErrorCode { NO_FILL }
 
@@ -16,7 +16,7 @@ namespace AndroidJava {
     AndroidJavaProxy listener, incentivisedListener;
     State state = State.INIT;
 
-    static IMInterstitial() { Player.onReset += () => fill = true; }
+    static IMInterstitial() { Player.onReset += () => fill = watchToEnd = true; }
 
     public IMInterstitial(Activity activity, string appId) { this.appId = appId; }
 
@@ -41,7 +41,7 @@ namespace AndroidJava {
       if (state != State.READY) return;
       state = State.ACTIVE;
       Java.callback(listener, "onShowInterstitialScreen", this);
-      Java.callback(incentivisedListener, "onIncentCompleted", this, new Dictionary<string, object>());
+      if (watchToEnd) Java.callback(incentivisedListener, "onIncentCompleted", this, new Dictionary<string, object>());
       Java.callback(listener, "onDismissInterstitialScreen", this);
       state = State.INIT;
     }

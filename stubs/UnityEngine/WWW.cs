@@ -1,7 +1,7 @@
 // Stand-in for Unity's WWW: real HTTP on a background task (GET, or POST with headers). The
 // setting STANDIN_HOSTS maps the host names the code names to servers on this machine, e.g.
 // "*.game-configs.example=127.0.0.1:5055;*=127.0.0.1:5055"; the original host goes along in the
-// Host header.
+// Host header, and a mapped https request goes to that server as plain http.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +61,7 @@ namespace UnityEngine {
         var uri = new Uri(url);
         var mapped = mapHost(uri.Host);
         var target = mapped == null ? uri : new UriBuilder(uri) {
+          Scheme = "http",
           Host = mapped.Split(':')[0],
           Port = mapped.Contains(':') ? int.Parse(mapped.Split(':')[1]) : 80
         }.Uri;

@@ -1,6 +1,11 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using AndroidJava;
+using ChartboostSDK;
+using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.AdNetworks;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
 using Prime31;
 using UnityEngine;
 using Xunit;
@@ -57,6 +62,30 @@ namespace Tests.Framework {
           Assert.True(Harness.await(game.incentivizedAdShower.value.get()).value.get);
         }
         Assert.Equal(6, shown(h, "incentivized").Distinct().Count());
+      }
+    }
+
+    /// <summary>Polls the network's rewarded video for up to a second of frames and shows it once ready.</summary>
+    static Option<Future<bool>> showWhenReady(LORVARELAds ads, AdNetwork network) {
+      var shown = ads.showIncentivized(network);
+      for (var n = 0; shown.isEmpty && n < 60; n++) {
+        Player.frame();
+        shown = ads.showIncentivized(network);
+      }
+      return shown;
+    }
+
+    [Fact]
+    public void aRewardedVideoClosedBeforeItsEndIsNotWatchedAndAFailedLoadIsTriedAgain() {
+      using (var h = new Harness()) {
+        AdBuddizBinding.fill = IMInterstitial.fill = false;
+        Chartboost.watchToEnd = Supersonic.watchToEnd = IMInterstitial.watchToEnd = false;
+        var ads = Harness.await(h.start().ads).value.get;
+        Assert.True(ads.showIncentivized(AdNetwork.AdBuddiz).isEmpty);
+        AdBuddizBinding.fill = IMInterstitial.fill = true;
+        foreach (var network in new[] { AdNetwork.Chartboost, AdNetwork.Supersonic, AdNetwork.InMobi })
+          Assert.False(Harness.await(showWhenReady(ads, network).get).value.get, network.ToString());
+        Assert.True(Harness.await(showWhenReady(ads, AdNetwork.AdBuddiz).get).value.get);
       }
     }
 

@@ -27,6 +27,7 @@ namespace Tests.Framework {
         Assert.True(config.geocodeResult.isEmpty);
         var fetch = h.events.Single(e => e.StartsWith("fetches/config/"));
         Assert.Contains("country=%3F%3F&", fetch);
+        Assert.StartsWith("fetches/config/https://", fetch);
         Assert.Contains("errors/geocoding/expired", h.events);
       }
     }

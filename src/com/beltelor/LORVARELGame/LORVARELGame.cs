@@ -154,10 +154,9 @@ namespace com.beltelor.LORVARELGame {
       });
 
       this.portrait = portrait;
-      // Landscape lists LandscapeLeft twice.
       screenOrientations = portrait
         ? new[] { ScreenOrientation.Portrait, ScreenOrientation.PortraitUpsideDown }
-        : new[] { ScreenOrientation.LandscapeLeft, ScreenOrientation.LandscapeLeft, ScreenOrientation.LandscapeRight };
+        : new[] { ScreenOrientation.LandscapeLeft, ScreenOrientation.LandscapeRight };
       // Autorotation is limited to the two orientations that match the portrait flag.
       Screen.autorotateToLandscapeLeft = !portrait;
       Screen.autorotateToLandscapeRight = !portrait;

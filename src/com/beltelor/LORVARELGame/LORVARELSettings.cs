@@ -34,7 +34,7 @@ namespace com.beltelor.LORVARELGame {
     public static readonly bool LORVARELGameAutoSetup = false;
 
     public static readonly string[] configurationUrls = F.arrayFill(
-      3, idx => $"http://{idx+1}.config.game-configs.example/configs-v2/fun-kid-racings.json"
+      3, idx => $"https://{idx+1}.config.game-configs.example/configs-v2/fun-kid-racings.json"
     );
 
     public static readonly int screenTimeout = -1;

@@ -73,7 +73,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks
         // it, and only the first outcome counts.
         Option<FutureImpl<bool>> futureOpt = default(Option<FutureImpl<bool>>);
         var loading = false;
-        AdBuddizRewardedVideoManager.didFail += error => futureOpt.each(f => f.tryCompleteSuccess(false));
+        AdBuddizRewardedVideoManager.didFail += error => {
+          loading = false;
+          futureOpt.each(f => f.tryCompleteSuccess(false));
+        };
         AdBuddizRewardedVideoManager.didComplete += () => futureOpt.each(f => f.tryCompleteSuccess(true));
         AdBuddizRewardedVideoManager.didNotComplete += () => futureOpt.each(f => f.tryCompleteSuccess(false));
         Func<bool> rewardedReady = () => {
@@ -86,11 +89,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks
         };
         return new IncentivizedFns(
           check: new HasIncentivizedFn(() => {
-            // Only one fetch is started until the next show, because polling hasReady must not
-            // restart loading.
+            // Only one fetch is started until the next show or failure, because polling hasReady
+            // must not restart loading.
             if (!loading) {
-              AdBuddizBinding.RewardedVideo.Fetch();
               loading = true;
+              AdBuddizBinding.RewardedVideo.Fetch();
             }
             return rewardedReady();
           }),

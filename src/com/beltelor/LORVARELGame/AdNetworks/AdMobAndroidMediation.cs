@@ -24,7 +24,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       if (isIncentivized) {
         this.incListener = new IncentivisedListener();
       }
-      this.interstitialListener = new InterstitialListener(id);
+      this.interstitialListener = new InterstitialListener(id) { incentivised = incListener };
       AndroidActivity.runOnUI(loadInterstitial);
     }
 
@@ -76,6 +76,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     readonly FutureImpl<bool> _completed = new FutureImpl<bool>("InMobiIncentivized");
 
     public IncentivisedListener() : base("com.inmobi.monetization.IMIncentivisedListener") {}
+
+    /// <summary>A dismiss without onIncentCompleted before it completes the future with false.</summary>
+    public void dismissed() => OnMainThread.run(() => _completed.tryCompleteSuccess(false));
     
     /// <summary>
     /// The future is completed on the main thread so that continuations attached to completed run
@@ -84,7 +87,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     public void onIncentCompleted(AndroidJavaObject paramIMInterstitial, AndroidJavaObject paramMap) {
       OnMainThread.run(() => {
         Log.rdebug("Inmobi onIncentCompleted main thread");
-        _completed.completeSuccess(true);
+        _completed.tryCompleteSuccess(true);
       });
 
       if (Log.isDebug) Log.rdebug(
@@ -96,6 +99,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   class InterstitialListener : AndroidJavaProxy {
     readonly string name;
     public bool loaded, failed;
+    public IncentivisedListener incentivised;
 
     public InterstitialListener(string name) : base("com.inmobi.monetization.IMInterstitialListener") {
       this.name = name;
@@ -117,6 +121,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       if (methodName == "onInterstitialLoaded") {
         this.loaded = true;
       }
+      if (methodName == "onDismissInterstitialScreen") this.incentivised?.dismissed();
       return null;
     }
   }
@@ -329,9 +334,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       var incentivizedFns = showIncentivized.opt(() =>
         new IncentivizedFns(
           () => {
-            // A null here means no rewarded ad has been requested yet; one is started and false is
-            // returned because it cannot be ready on the same call.
-            if (incentivized == null) {
+            // A null here means no rewarded ad has been requested yet, and a failed one is not
+            // retried by InMobi; one is started and false is returned because it cannot be ready
+            // on the same call.
+            if (incentivized == null || incentivized.hasFailed()) {
               // was loaded after used
               loadIncentivized();
               return false;

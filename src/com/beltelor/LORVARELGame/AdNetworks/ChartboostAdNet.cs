@@ -121,15 +121,18 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
 			#region incentivized init
 
-			// Future of the rewarded video currently shown. A new show replaces it, and the
-			// replaced future is not completed here. Only a completion event resolves it, always
-			// with true.
+			// Future of the rewarded video currently shown. A completion event resolves it with
+			// true; a dismiss before that, or a new show replacing it, resolves it with false.
 			var incentivizedVideoWatched = F.none<FutureImpl<bool>>();
 
 			Chartboost.didCompleteRewardedVideo += (loc, reward) => {
 				incentivizedVideoWatched.each(f => f.completeSuccess(true));
 				// Cleared so a later completion event cannot complete the same future a second
 				// time.
+				incentivizedVideoWatched = F.none<FutureImpl<bool>>();
+			};
+			Chartboost.didDismissRewardedVideo += loc => {
+				incentivizedVideoWatched.each(f => f.tryCompleteSuccess(false));
 				incentivizedVideoWatched = F.none<FutureImpl<bool>>();
 			};
 			// Auto caching is off, so the next rewarded video is requested after each dismiss.
@@ -146,6 +149,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 					// The IncentivizedFns wrapper calls check first, so this runs only when a
 					// rewarded video is cached.
 					var videoWatchedFuture = new FutureImpl<bool>("ChartboostIncentivized");
+					incentivizedVideoWatched.each(f => f.tryCompleteSuccess(false));
 					incentivizedVideoWatched = F.some(videoWatchedFuture);
 					Chartboost.showRewardedVideo(CBLocation.Default);
 					return videoWatchedFuture;

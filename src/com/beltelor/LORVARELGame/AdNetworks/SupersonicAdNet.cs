@@ -35,14 +35,14 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         Supersonic.Agent.start();
 
         // Init events
-        SupersonicEvents.onVideoAvailabilityChangedEvent += p => logger0("Supersonic", "onVideoAvailabilityChangedEvent: " + p);
+        SupersonicEvents.onVideoAvailabilityChangedEvent += p => logger0("Supersonic", "onVideoAvailabilityChangedEvent: " + p)();
         SupersonicEvents.onVideoEndEvent += logger0("Supersonic", "onVideoEndEvent");
         SupersonicEvents.onVideoStartEvent += logger0("Supersonic", "onVideoStartEvent");
         SupersonicEvents.onInterstitialAdClickedEvent += logger0("Supersonic", "onInterstitialAdClickedEvent");
         SupersonicEvents.onInterstitialAdClosedEvent += logger0("Supersonic", "onInterstitialAdClosedEvent");
-        SupersonicEvents.onInterstitialAvailabilityEvent += p => logger0("Supersonic", "onInterstitialAvailabilityEvent: " + p);
-        SupersonicEvents.onInterstitialInitFailEvent += p => logger0("Supersonic", "onInterstitialInitFailEvent: " + p);
-        SupersonicEvents.onInterstitialShowFailEvent += p => logger0("Supersonic", "onInterstitialShowFailEvent: " + p);
+        SupersonicEvents.onInterstitialAvailabilityEvent += p => logger0("Supersonic", "onInterstitialAvailabilityEvent: " + p)();
+        SupersonicEvents.onInterstitialInitFailEvent += p => logger0("Supersonic", "onInterstitialInitFailEvent: " + p)();
+        SupersonicEvents.onInterstitialShowFailEvent += p => logger0("Supersonic", "onInterstitialShowFailEvent: " + p)();
         SupersonicEvents.onInterstitialShowSuccessEvent += logger0("Supersonic", "onInterstitialShowSuccessEvent");
         
         // Rewarded video init serves both features, because the SupersonicVideo interstitials
@@ -80,11 +80,20 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
               incentivizedVideoWatched.each(f => f.completeSuccess(true));
               incentivizedVideoWatched = F.none<FutureImpl<bool>>();
             };
+            // A video closed or failed before its reward, or replaced by a new show, completes
+            // with false.
+            Act notWatched = () => {
+              incentivizedVideoWatched.each(f => f.tryCompleteSuccess(false));
+              incentivizedVideoWatched = F.none<FutureImpl<bool>>();
+            };
+            SupersonicEvents.onRewardedVideoAdClosedEvent += () => notWatched();
+            SupersonicEvents.onRewardedVideoShowFailEvent += error => notWatched();
             return new IncentivizedFns(
               check: () => Supersonic.Agent.isRewardedVideoAvailable(),
               show: () => {
                   if (Supersonic.Agent.isRewardedVideoAvailable()) {
                       var f = new FutureImpl<bool>(debugName: "SupersonicIncentivized");
+                      notWatched();
                       // Stored before showing, so a reward event raised during playback finds it.
                       incentivizedVideoWatched = F.some(f);
                       Supersonic.Agent.showRewardedVideo(cfg.incentivizedName);

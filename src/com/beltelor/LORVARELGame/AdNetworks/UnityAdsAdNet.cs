@@ -54,11 +54,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             var opts = new ShowOptions {
               resultCallback = result => {
                 if (Log.isDebug) Log.rdebug($"Unity Ads Incentivized result: {result}");
+                anyIncentivized.value = false;
                 // Only a Finished result counts as rewarded. Skipped and Failed complete the
                 // future with false.
                 f.completeSuccess(result == ShowResult.Finished);
               }
             };
+            anyIncentivized.value = true;
             Advertisement.Show(zone, opts);
             return f;
           }

@@ -29,7 +29,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         { if (Log.isDebug) Log.rdebug("Vungle " + prefix); };
       Vungle.onAdStartedEvent += () => {
         videoInterstitialPlaying.value = true;
-        log0("onAdStartedEvent");
+        log0("onAdStartedEvent")();
       };
       Vungle.onAdEndedEvent += log0("onAdEndedEvent");
       // Only this event clears the playing flag and completes the pending rewarded future; the
@@ -64,8 +64,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           () => {
             var future = new FutureImpl<bool>("VungleIncentivized");
             videoInterstitialPlaying.value = true;
-            // A second call before the view event replaces the pending future, and the earlier one
-            // is never completed.
+            // A second call before the view event replaces the pending future, completing the
+            // earlier one with false.
+            videoWatched.each(f => f.tryCompleteSuccess(false));
             videoWatched = F.some(future);
             Vungle.playAd(true, "");
             return future;
