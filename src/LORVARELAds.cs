@@ -152,8 +152,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
     // Hide the current banner first so only one banner is ever visible.
     hideBanner();
 
-    var _ = banner;
-    _ = _.tap(t => lastBannerNetwork =
+    banner.each(t => lastBannerNetwork =
       tryDifferentNetworks(t._1, t._3, "banner",
         network => bannerFns.get(network).fold(
           () => false,
@@ -163,7 +162,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
     );
 
     // True whenever banners are configured, whether or not a network showed one.
-    return _.isDefined;
+    return banner.isDefined;
   }
 
   IEnumerator refreshInterstitials(int period) {
@@ -210,8 +209,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
       return false;
     }
 
-    var _ = interstitial;
-    _ = _.tap(t =>
+    interstitial.each(t =>
       tryDifferentNetworks(t._1, t._2, "interstitial",
         network => showInterstitialFns.get(network).fold(
           () => false,
@@ -224,7 +222,7 @@ public partial class LorvarelAdsImpl : LORVARELAds {
         )
       )
     );
-    return _.isDefined;
+    return interstitial.isDefined;
   }
 
   /// Tries different ad networks using tryFn, until tryFn returns true, or maxTries is completed.
