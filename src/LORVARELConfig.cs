@@ -96,7 +96,7 @@ public class LORVARELConfig {
     // times out, recover turns the failure into none, so geocoding never blocks the config fetch.
     var geocodeF =
       Future.firstOfSuccessful(
-              geocodingUrls.Select(url => geocode(url, geocodingTimeoutS).map(countryCode => t(countryCode, url)))
+              geocodingUrls.Select(url => geocode(url, geocodingTimeoutS).map(result => t(result, url)))
             )
             .tap(_ => _.onComplete(@try => @try.voidFold(t => {
               if (Log.isInfo) Log.info($"Geocoding completed from {t._2}, value={t._1}");
