@@ -306,7 +306,7 @@ public class LORVARELConfig {
                                              }),
                                              bannerKeywordList: cfg.optString("banner-keyword-list"),
                                              bannerSearchQuery: cfg.optString("banner-search-query"),
-                                             bannerDisableLocationAccess: cfg.getBool("banner-enable-coppa"),
+                                             bannerEnableCoppa: cfg.getBool("banner-enable-coppa"),
                                              bannerReloadFrequency: cfg.getInt("banner-reload-frequency").mapVal(i => (uint)(i >= 0 ? i : 0)),
                                              locationUpdate: cfg.getBool("location-update")
                                            ));

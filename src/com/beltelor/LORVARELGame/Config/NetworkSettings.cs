@@ -146,7 +146,7 @@ namespace com.beltelor.LORVARELGame.Config {
 
     public SmaatoCfg(
       int publisherId, int bannerId, int interstitialId, BannerType bannerType,
-      Option<string> bannerKeywordList, Option<string> bannerSearchQuery, bool bannerDisableLocationAccess,
+      Option<string> bannerKeywordList, Option<string> bannerSearchQuery, bool bannerEnableCoppa,
       uint bannerReloadFrequency, bool locationUpdate
     ) {
       this.publisherId = publisherId;
@@ -155,7 +155,7 @@ namespace com.beltelor.LORVARELGame.Config {
       this.bannerType = bannerType;
       this.bannerKeywordList = bannerKeywordList;
       this.bannerSearchQuery = bannerSearchQuery;
-      bannerEnableCoppa = bannerDisableLocationAccess;
+      this.bannerEnableCoppa = bannerEnableCoppa;
       this.bannerReloadFrequency = bannerReloadFrequency;
       this.locationUpdate = locationUpdate;
     }
