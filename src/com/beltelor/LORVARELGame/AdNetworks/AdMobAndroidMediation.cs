@@ -13,7 +13,7 @@ using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   class InmobiInterstitial {
-    volatile AndroidJavaObject incentivized;
+    volatile AndroidJavaObject interstitial;
     public volatile bool loaded;
     public IncentivisedListener incListener;
     public InterstitialListener interstitialListener;
@@ -42,20 +42,20 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       interstitial.Call("loadInterstitial");
       // The Java object is published before loaded becomes true; the volatile writes keep that
       // order visible to other threads.
-      this.incentivized = interstitial;
+      this.interstitial = interstitial;
       this.loaded = true;
     }
 
     public void show() {
-      AndroidActivity.runOnUI(() => this.incentivized.Call("show"));
+      AndroidActivity.runOnUI(() => this.interstitial.Call("show"));
     }
 
     /// <summary>
-    /// Calls into Java on the caller's thread and needs incentivized to be non-null, so callers
+    /// Calls into Java on the caller's thread and needs interstitial to be non-null, so callers
     /// must check loaded first as isReady does.
     /// </summary>
     public string getState() {
-      return this.incentivized.Call<AndroidJavaObject>("getState").Call<string>("toString").ToLower();
+      return this.interstitial.Call<AndroidJavaObject>("getState").Call<string>("toString").ToLower();
     }
 
     public bool isReady() {
@@ -140,8 +140,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
         // Both dimensions are -2 (wrap content) and gravity 81 combines bottom with horizontal
         // center.
-        var container = Droid.jo("android.widget.FrameLayout$LayoutParams", -2, -2, 81);
-        Droid.cjo(Droid.cjo(AndroidActivity.current, "getWindow"), "getDecorView").Call("addView", adView, container);
+        var layoutParams = Droid.jo("android.widget.FrameLayout$LayoutParams", -2, -2, 81);
+        Droid.cjo(Droid.cjo(AndroidActivity.current, "getWindow"), "getDecorView").Call("addView", adView, layoutParams);
 
         this.adView = adView;
         this.loaded = true;
@@ -353,11 +353,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             incentivized.show();
             // The listener is captured before loadIncentivized replaces incentivized, so the
             // returned future belongs to the ad just shown, not to the next one.
-            var completed = incentivized.incListener;
+            var listener = incentivized.incListener;
             // The next rewarded ad is requested immediately so the following call to the readiness
             // check has an instance to query.
             loadIncentivized(); // load next ad
-            return completed.completed;
+            return listener.completed;
           }
         )
       );
@@ -405,7 +405,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       // These log handlers are added only when debug logging is on at setup; the inner check still
       // drops messages if debugging is turned off later.
       if (Log.isDebug) {
-        Action<string> log = prefix => { if (Log.isDebug) Log.rdebug("MoPub: " + prefix); };
+        Action<string> log = msg => { if (Log.isDebug) Log.rdebug("MoPub: " + msg); };
 
         MoPubManager.onAdClickedEvent += () => log("onAdClickedEvent");
         MoPubManager.onAdCollapsedEvent += () => log("onAdCollapsedEvent");
