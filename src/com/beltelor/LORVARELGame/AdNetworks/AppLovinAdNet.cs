@@ -24,44 +24,44 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 			if (!(bannerEnabled || interstitialEnabled) || Application.isEditor) 
 				return F.none<IAdNetworkProvider>();
 
-			var appLoving = AppLovin.getDefaultPlugin();
-			appLoving.setSdkKey(config.appLovin.sdkKey);
-			appLoving.initializeSdk();
+			var appLovin = AppLovin.getDefaultPlugin();
+			appLovin.setSdkKey(config.appLovin.sdkKey);
+			appLovin.initializeSdk();
 
 			var obj = new GameObject("applovin callbacks");
 			obj.AddComponent<AppLovinCallbacks>();
 			// setAdListener takes the GameObject's name, so the object carrying AppLovinCallbacks
 			// has to exist before this call.
-			appLoving.setAdListener(obj.name);
+			appLovin.setAdListener(obj.name);
 
 			// fns use "lazy" vals because they capture `appLovin` instance and `appLovin` instance needs to be initialized
 			// by this class factory to be valid.
 			var banner = bannerEnabled.opt(() => {
 				// Position is set again on every show, so a switch between Top and Bottom applies
 				// on the next call.
-				ShowBannerFn refresh =
+				ShowBannerFn show =
 					type => {
 						var pos = getBannerPosition(type);
 						Log.rdebug($"Showing applovin banner [position:{pos}]");
-						appLoving.setAdPosition(pos.horizontal, pos.vertical);
-						appLoving.showAd();
+						appLovin.setAdPosition(pos.horizontal, pos.vertical);
+						appLovin.showAd();
 						return true;
 					};
 				return new BannerFns(
-					show: refresh,
-					hide: appLoving.hideAd
+					show: show,
+					hide: appLovin.hideAd
 				);
 			});
 			
 			var interstitial = interstitialEnabled.opt(() => new InterstitialFns(
 				refresh: () => {
 					Log.rdebug("Requesting applovin interstitial.");
-					appLoving.preloadInterstitial();
+					appLovin.preloadInterstitial();
 				},
 				show: () => {
 					// show never preloads by itself; without an earlier refresh it returns false.
-					if (appLoving.hasPreloadedInterstitial()) {
-						appLoving.showInterstitial();
+					if (appLovin.hasPreloadedInterstitial()) {
+						appLovin.showInterstitial();
 						return true;
 					}
 					return false;
