@@ -89,7 +89,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
         };
         return new IncentivizedFns(
           check: new HasIncentivizedFn(() => {
-            // Only one fetch is started until the next show or failure, because polling hasReady
+            // Only one fetch is started until the next show or failure, because polling the check
             // must not restart loading.
             if (!loading) {
               loading = true;
