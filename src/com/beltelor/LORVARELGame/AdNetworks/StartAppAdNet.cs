@@ -59,7 +59,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         }
       );
 
-      var intersitialShowListener = new StartAppAdDisplayListener(
+      var interstitialShowListener = new StartAppAdDisplayListener(
         onAdHidden: () => Log.rdebug("StartApp: interstitial hidden"),
         onAdDisplayed: () => Log.rdebug("StartApp: interstitial displayed"),
         onAdClicked: () => Log.rdebug("StartApp: interstitial clicked")
@@ -76,7 +76,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             // new refresh is needed.
             if (hasInterstitial) {
               hasInterstitial = false;
-              ads.showAd(intersitialShowListener);
+              ads.showAd(interstitialShowListener);
               return true;
             }
             return false;
