@@ -17,15 +17,14 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       
       if (!incentivizedEnabled && !interstitialsEnabled) return F.none<IAdNetworkProvider>();
       // Passed as videoInterstitialShowing and starts as false.
-      var anyIncentivized = RxRef.a(false);
+      var incentivizedShowing = RxRef.a(false);
 
       // The second argument turns Unity Ads test mode off.
       Advertisement.Initialize(config.unityAds.gameId, false);
 
       var interstitialFns = interstitialsEnabled.opt(() => {
-        var refreshFn = new RefreshInterstitialFn(() => { });
         return new InterstitialFns(
-          refresh: refreshFn,
+          refresh: () => { },
           show: () => {
             // Shows only when the interstitial zone is ready, and returns false otherwise. The
             // result is only logged.
@@ -44,7 +43,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           }
         );
       });
-      // Readiness of the incentivized zone is exposed through has.
+      // Readiness of the incentivized zone is exposed through check.
       var incentivizedFns = incentivizedEnabled.opt(
         () => new IncentivizedFns(
           check: () => Advertisement.IsReady(config.unityAds.incZoneId),
@@ -54,13 +53,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             var opts = new ShowOptions {
               resultCallback = result => {
                 if (Log.isDebug) Log.rdebug($"Unity Ads Incentivized result: {result}");
-                anyIncentivized.value = false;
+                incentivizedShowing.value = false;
                 // Only a Finished result counts as rewarded. Skipped and Failed complete the
                 // future with false.
                 f.completeSuccess(result == ShowResult.Finished);
               }
             };
-            anyIncentivized.value = true;
+            incentivizedShowing.value = true;
             Advertisement.Show(zone, opts);
             return f;
           }
@@ -68,7 +67,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       );
       return F.some<IAdNetworkProvider>(new UnityAdsAdNet(
         AdNetwork.UnityAds,
-        videoInterstitialShowing: anyIncentivized,
+        videoInterstitialShowing: incentivizedShowing,
         interstitialFns: interstitialFns.orNull(),
         incentivizedFns: incentivizedFns.orNull()
       ));
