@@ -10,16 +10,15 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   /// BaseAdNetworkProvider.
   /// </summary>
   class WapStartAdNet {
-    public static Option<IAdNetworkProvider> apply(AdNetwork AD_NETWORK, LORVARELConfig config, WapStartCfg wcfg) {
-      var interstitialsEnabled = config.adNetInterstitialsEnabled(AD_NETWORK);
-      var bannersEnabled = config.adNetBannersEnabled(AD_NETWORK);
+    public static Option<IAdNetworkProvider> apply(AdNetwork network, LORVARELConfig config, WapStartCfg cfg) {
+      var interstitialsEnabled = config.adNetInterstitialsEnabled(network);
+      var bannersEnabled = config.adNetBannersEnabled(network);
       var ip = config.geocodeResult.map(_ => _.ip);
 
       // A geocoded IP is required. Without one, or with both interstitials and banners disabled,
       // no provider is made.
       if(!(interstitialsEnabled || bannersEnabled) || ip.isEmpty) return F.none<IAdNetworkProvider>();
 
-      var cfg = wcfg;
       var wapstart = Droid.jo("com.beltelor.wapstart.Wapstart", cfg.appId, ip.get);
       // Sizes and types are set on the Java object once, before any cache or show call.
       wapstart.Call("setInterstitialImageSize", cfg.interstitialWidth, cfg.interstitialHeight);
@@ -46,7 +45,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       ));
 
       return F.some<IAdNetworkProvider>(new BaseAdNetworkProvider(
-        AD_NETWORK,
+        network,
         bannerFns: bannerFns.orNull(),
         interstitialFns: interstitialFns.orNull()
       ));
