@@ -33,10 +33,10 @@ namespace Assets.Code {
         from b in rigidbodies select b.gameObject.AddComponent<Trigger2D>().triggerEnter
       ).ToArray();
       // Throws if the car has no Rigidbody2D children, since joinObs reads the first element.
-      var t = joinObs(triggerObss);
+      var triggerEnter = joinObs(triggerObss);
       // Coins already switched off are ignored so one coin is not collected twice.
-      coinTrigger = t.filter(c => c.gameObject.activeSelf && c.CompareTag("coin"));
-      finishTrigger = t.filter(c => c.CompareTag("finish"));
+      coinTrigger = triggerEnter.filter(c => c.gameObject.activeSelf && c.CompareTag("coin"));
+      finishTrigger = triggerEnter.filter(c => c.CompareTag("finish"));
 
       foreach (var rigidbody in rigidbodies) {
         rigidbody.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
@@ -72,7 +72,7 @@ namespace Assets.Code {
     }
 
     public void addSprites (CarSprites carSpritesPrefab) {
-      carSprites = Instantiate(carSpritesPrefab) as CarSprites;
+      carSprites = Instantiate(carSpritesPrefab);
       carSprites.init(this);
     }
   }
