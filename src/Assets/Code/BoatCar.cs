@@ -60,9 +60,9 @@ namespace Assets.Code {
       flippedOver = rot >= 90 && rot <= 270;
 
       if (accelerate && motorTrigger.triggerActive && !flippedOver) {
-        var up = ((Vector2) motorTrigger.transform.TransformDirection(Vector3.right)).normalized;
+        var direction = ((Vector2) motorTrigger.transform.TransformDirection(Vector3.right)).normalized;
         body.AddForceAtPosition(
-          up * (motorForce * smoothness), motorTrigger.transform.position
+          direction * (motorForce * smoothness), motorTrigger.transform.position
         );
 
         motorParticles.enableEmission = true;
