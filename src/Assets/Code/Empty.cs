@@ -9,8 +9,7 @@ namespace Assets.Code {
     ISubscription sub;
 
     void Awake() {
-      var camera = Camera.main;
-      camera.transform.localPosition = new Vector3(0, 0, -20f);
+      Camera.main.transform.localPosition = new Vector3(0, 0, -20f);
 
       // Main must already be in the scene when Awake runs; otherwise main is null and the
       // subscription below throws.
