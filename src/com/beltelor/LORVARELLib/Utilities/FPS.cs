@@ -8,7 +8,7 @@ namespace com.beltelor.LORVARELLib.Utilities {
   /// The static constructor starts both coroutines on first access to any member.
   /// </summary>
   public static class FPS {
-    public const float frequency = 0.5f;
+    public const float intervalSeconds = 0.5f;
     static readonly RxRef<float> _fps = RxRef.a(-1f);
     public static IRxVal<float> fps { get { return _fps; } }
     static float accum = 0;
@@ -33,7 +33,7 @@ namespace com.beltelor.LORVARELLib.Utilities {
     }
 
     static IEnumerator calculate() {
-      var wait = new WaitForSeconds(frequency);
+      var wait = new WaitForSeconds(intervalSeconds);
       while (true) {
         // Publishes the mean of the per-frame rates collected since the last run, every 0.5 s,
         // then resets the sums.
