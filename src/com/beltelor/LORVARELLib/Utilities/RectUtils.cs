@@ -16,10 +16,10 @@ namespace com.beltelor.LORVARELLib.Utilities {
     /// <summary>
     /// Given a Rect in absolute coordinates return a new Rect in percentage coordinates on current screen. 
     /// </summary>
-    public static Rect absoluteToPercentage(this Rect pRect) {
+    public static Rect absoluteToPercentage(this Rect rect) {
       return new Rect(
-        pRect.xMin.aWidthToPerc(), pRect.yMin.aHeightToPerc(),
-        pRect.width.aWidthToPerc(), pRect.height.aHeightToPerc());
+        rect.xMin.aWidthToPerc(), rect.yMin.aHeightToPerc(),
+        rect.width.aWidthToPerc(), rect.height.aHeightToPerc());
     }
 
     /// <summary>
