@@ -79,8 +79,7 @@ namespace UnityEngine {
 
     public GameObject(string name) {
       this.name = name;
-      var t = new Transform();
-      attach(t);
+      attach(new Transform());
       Player.register(this);
     }
 
