@@ -30,10 +30,10 @@ namespace Tests.Framework {
         var cfg = Harness.await(h.start().configuration).value.get.underlying;
         var ab = ABTestWithGA.a("colour", cfg.getSubConfig("tlpgame.ab"));
         ab.registerView();
-        ab.registerAcion("tap");
+        ab.registerAction("tap");
         var quiet = ABTestWithGA.a("quiet", cfg.getSubConfig("tlpgame.ab-quiet"));
         quiet.registerView();
-        quiet.registerAcion("tap");
+        quiet.registerAction("tap");
         var events = h.events;
         Assert.Contains("AB colour/b/AB View", events);
         Assert.Contains("AB colour/b/tap", events);

@@ -74,7 +74,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
         var inter = manager.GetComponentInChildren<SuperAwesome.InterstitialView>();
         inter.testMode = false;
-        inter.placementID = config.superAwesome.intersttialId;
+        inter.placementID = config.superAwesome.interstitialId;
         inter.targetSizePercent = config.superAwesome.interstitialSizePercent;
         inter.OnInterstitialError += () => logInterstitial("OnInterstitialError");
         inter.OnInterstitialWasClicked += () => logInterstitial("OnInterstitialWasClicked");

@@ -167,7 +167,7 @@ namespace com.beltelor.LORVARELGame.Config {
   }
 
   public struct SuperAwesomeCfg {
-    public readonly string bannerId, intersttialId;
+    public readonly string bannerId, interstitialId;
     public readonly int videoId, bannerRefresh;
     public readonly float bannerHeightPercent, interstitialSizePercent;
 
@@ -176,14 +176,14 @@ namespace com.beltelor.LORVARELGame.Config {
       float bannerHeightPercent, float interstitialSizePercent
     ) {
       this.bannerId = bannerId;
-      intersttialId = interstitialId;
+      this.interstitialId = interstitialId;
       this.videoId = videoId;
       this.bannerRefresh = bannerRefresh;
       this.bannerHeightPercent = bannerHeightPercent;
       this.interstitialSizePercent = interstitialSizePercent;
     }
 
-    public override string ToString() { return $"SuperAwesome[bannerId: {bannerId}, interstitialId: {intersttialId}, videoId: {videoId}]"; }
+    public override string ToString() { return $"SuperAwesome[bannerId: {bannerId}, interstitialId: {interstitialId}, videoId: {videoId}]"; }
   }
 
   public struct InLocoMediaCfg {
