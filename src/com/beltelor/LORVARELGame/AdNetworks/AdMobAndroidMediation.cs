@@ -24,7 +24,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       if (isIncentivized) {
         this.incListener = new IncentivisedListener();
       }
-      this.interstitialListener = new InterstitialListener(id) { incentivised = incListener };
+      this.interstitialListener = new InterstitialListener(id) { incentivisedListener = incListener };
       AndroidActivity.runOnUI(loadInterstitial);
     }
 
@@ -99,7 +99,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   class InterstitialListener : AndroidJavaProxy {
     readonly string name;
     public bool loaded, failed;
-    public IncentivisedListener incentivised;
+    public IncentivisedListener incentivisedListener;
 
     public InterstitialListener(string name) : base("com.inmobi.monetization.IMInterstitialListener") {
       this.name = name;
@@ -121,7 +121,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       if (methodName == "onInterstitialLoaded") {
         this.loaded = true;
       }
-      if (methodName == "onDismissInterstitialScreen") this.incentivised?.dismissed();
+      if (methodName == "onDismissInterstitialScreen") this.incentivisedListener?.dismissed();
       return null;
     }
   }
